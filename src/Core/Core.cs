@@ -480,7 +480,7 @@ namespace TORVIMEX.Core
             }
             else if (type.Equals(Description.Description.DescriptionTypes.RootDescription))
             {
-                retVal = Description.RootDescription.FromString(Encoding.UTF8.GetString(((Messages.Requests.RootDescriptionResponseMessage)retMsg).GetText()));
+                retVal = Description.RootDescription.FromString(Encoding.UTF8.GetString(((Messages.Responses.RootDescriptionResponseMessage)retMsg).GetText()));
             }
 
             else

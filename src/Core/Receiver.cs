@@ -129,7 +129,7 @@ namespace TORVIMEX.Core
               ListOfBytes.AddRange(bytes);
               // Every received chunk is reported to observers before framing, tagged "traffic",
               // the transport id, and "read" on the client side or "send" on the server side.
-              this.Notify(new string[] { "traffic", this.TransportIdentifier + "", this.MyClientSide ? "read" : "send" }, (object)bytes, this.TransportIdentifier);
+              this.Notify(new string[] { "traffic", this.TransportIdentifier + "", this.MyClientSide ? "read" : "send" }, bytes, this.TransportIdentifier);
               continue;
             }
           }

@@ -113,6 +113,11 @@ namespace TORVIMEX.Level2
             TORVIMEX.Core.Core.GetInstance.DisposeTransportID(MyTransportID);
         }
 
+        public void ResetConnection()
+        {
+            TORVIMEX.Core.Core.GetInstance.ResetConnection(MyTransportID);
+        }
+
 
         public ProtocolOptions GetProtocolParameter
         {

@@ -39,6 +39,22 @@ namespace TORVIMEX.Level2
         int Count { get; }
     }
 
+    /// <summary>
+    /// A service of a device, addressed by names
+    /// </summary>
+    public interface IService
+    {
+        string Id { get; }
+        string ServiceTypeIdentifier { get; }
+        void LoadService();
+        bool ServiceLoaded { get; }
+        void InvokeAction(string bstrActionName, Dictionary<string, object> argumentsIn, ref Dictionary<string, object> argumentsOut);
+        object QueryVariable(string bstrVariableName);
+        void UpdateVariable(string bstrVariableName, object newValue);
+        void AddEventCallback(IServiceCallback callback, string variableName);
+        void RemoveEventCallback(IServiceCallback callback, string variableName);
+    }
+
     public delegate void IServiceCallback(IService service, string varName, object value);
 
     /// <summary>

@@ -167,7 +167,7 @@ namespace TORVIMEX.Level2
                     {
                         argum = new Level2Argument(arg.Name, arg.ArgumentIndex, null, arg.DataType);
                     }
-                    if (arg.Direction == Core.Description.Argument.ArgumentDirection.In)
+                    if (arg.Direction == Core.Description.Argument.DirectionEnum.In)
                     {
                         myAction.InArgs.Add(argum);
                     }

@@ -101,7 +101,7 @@ namespace TORVIMEX.Core.Description
             {
                 if (!MyRootDescriptionCache.ContainsKey(deviceType))
                 {
-                    MyRootDescriptionCache.Add(deviceType, RootDescription.FromString(content));
+                    MyRootDescriptionCache.Add(deviceType, (RootDescription)RootDescription.FromString(content));
                 }
             }
         }

@@ -1,18 +1,15 @@
 /*
  * Turns a received frame into a typed message. Each method first runs TORVIMEXParser.parseMessage,
  * which takes the frame by ref and can replace it, and a failed parse becomes a failure message.
- * Next, a frame with *F after its first byte becomes a rejected response when it also holds *R0,
+ * Next, a frame with *F after its first byte becomes a rejected response when it also holds *R1,
  * and an error response otherwise. Otherwise the letter after the first star not followed by X
  * picks the type, together with the digit after it for D and S. createResponseMessage maps
  * response letters, and createRequestMessage maps request letters.
  */
 using TORVIMEX.Core.Exception;
-using TORVIMEX.Core.Messages.Notifications;
 using TORVIMEX.Core.Messages.Requests;
 using TORVIMEX.Core.Messages.Responses;
-using TORVIMEX.Core.Transports;
 using TORVIMEX.Level2;
-using TORVIMEX.Level3;
 
 namespace TORVIMEX.Core.Messages
 {
@@ -41,7 +38,7 @@ namespace TORVIMEX.Core.Messages
             // letter switch below.
             if (TORVIMEX.Core.Common.GetIndex(text, "*F") > 0)
             {
-                if (TORVIMEX.Core.Common.GetIndex(text, "*R0") > -1)
+                if (TORVIMEX.Core.Common.GetIndex(text, "*R1") > -1)
                 {
                     return TORVIMEX.Core.Messages.Responses.RejectedResponseMessage.makeMessage(text);
                 }
@@ -64,7 +61,7 @@ namespace TORVIMEX.Core.Messages
                         if (b == 'E')
                             return TORVIMEX.Core.Messages.EventMessage.makeMessage(text);
                         else if (b == 'R')
-                            return TORVIMEX.Core.Messages.Responses.RejectedResponseMessage.makeMessage(text);
+                            return TORVIMEX.Core.Messages.Responses.ResetResponseMessage.makeMessage(System.Text.Encoding.UTF8.GetString(text));
                         else if (b == 'D')
                             state = 3;
                         else if (b == 'A')
@@ -81,7 +78,7 @@ namespace TORVIMEX.Core.Messages
                         break;
                     case 3:
                         if (b == '0')
-                            return TORVIMEX.Core.Messages.Requests.RootDescriptionResponseMessage.makeMessage(text);
+                            return TORVIMEX.Core.Messages.Responses.RootDescriptionResponseMessage.makeMessage(text);
                         else if (b == '1')
                             return TORVIMEX.Core.Messages.Responses.DeviceDescriptionResponseMessage.makeMessage(text);
                         else if (b == '2')
@@ -125,7 +122,7 @@ namespace TORVIMEX.Core.Messages
             #region previous message failed
             if (TORVIMEX.Core.Common.GetIndex(text, "*F") > 0)
             {
-                if (TORVIMEX.Core.Common.GetIndex(text, "*R0") > -1)
+                if (TORVIMEX.Core.Common.GetIndex(text, "*R1") > -1)
                 {
                     return TORVIMEX.Core.Messages.Responses.RejectedResponseMessage.makeMessage(text);
                 }

@@ -74,7 +74,7 @@ namespace TORVIMEX.Core.Messages.Requests
             List<byte> message = new List<byte>();
 
             message.Add(0x2a);
-            message.AddRange(System.Text.Encoding.UTF8.GetBytes("S2s" + MyServiceIndex.ToString()));
+            message.AddRange(System.Text.Encoding.UTF8.GetBytes("S0s" + MyServiceIndex.ToString()));
             foreach (int i in MyVariables)
             {
                 message.Add(0x2a);

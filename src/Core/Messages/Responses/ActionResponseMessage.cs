@@ -55,7 +55,7 @@ namespace TORVIMEX.Core.Messages.Responses
 				List<Level1Argument> outArgsList = new List<Level1Argument>();
 
 				// service
-				getServiceIndex(message, out serviceIndex);
+				getServiceIndex(message, ref serviceIndex);
 
 				StringBuilder outArgsIndexString = new StringBuilder();
 				int outArgsIndex = 0;

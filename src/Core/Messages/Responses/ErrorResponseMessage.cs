@@ -87,7 +87,7 @@ namespace TORVIMEX.Core.Messages.Responses
                 char mainchar = getMainChar(message);
                 int mainindex = getMainIndex(message);
                 // service
-                getServiceIndex(message, out serviceIndex);
+                getServiceIndex(message, ref serviceIndex);
                 // either F0 | F1
                 int index = 0;
 

@@ -29,7 +29,7 @@ namespace TORVIMEX.Core.Messages.Responses
             try
             {
                 int serviceIndex = -1;
-                Message.getServiceIndex(message, out serviceIndex);
+                Message.getServiceIndex(message, ref serviceIndex);
                 Dictionary<int, bool> variables = new Dictionary<int, bool>();
                 StringBuilder subscriptionIndex = new StringBuilder();
 
@@ -52,8 +52,8 @@ namespace TORVIMEX.Core.Messages.Responses
                             }
                             pos = 2;
                             break;
-                        case 2: // 0
-                            if (cur != '0')
+                        case 2: // 2
+                            if (cur != '2')
                             {
                                 throw new TORVIMEX.Core.Exception.TORVIMEXException(System.Text.Encoding.UTF8.GetString(message));
                             }
@@ -144,7 +144,7 @@ namespace TORVIMEX.Core.Messages.Responses
         public override byte[] GetBytes(bool sendDefaultIndices)
         {
             List<byte> msg = new List<byte>() { (byte)'*' };
-            msg.AddRange(Encoding.UTF8.GetBytes("S0s" + MyServiceIndex.ToString()));
+            msg.AddRange(Encoding.UTF8.GetBytes("S2s" + MyServiceIndex.ToString()));
             foreach (int subscription in MyVariables.Keys)
             {
                 msg.Add((byte)'*');

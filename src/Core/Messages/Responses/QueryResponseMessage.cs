@@ -60,7 +60,7 @@ namespace TORVIMEX.Core.Messages.Responses
             {
                 int serviceIndex = -1;
                 // service
-                getServiceIndex(message, out serviceIndex);
+                getServiceIndex(message, ref serviceIndex);
                 int beginIndex = Common.GetIndex(message, "*");
                 int colon = Common.GetIndex(message, ":", beginIndex);
                 int endIndex = Common.GetIndex(message, "*", colon);

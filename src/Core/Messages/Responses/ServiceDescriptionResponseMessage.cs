@@ -46,7 +46,7 @@ namespace TORVIMEX.Core.Messages.Responses
         internal static Message makeMessage(byte[] message)
         {
             int serviceIndex = -1;
-            getServiceIndex(message, out serviceIndex);
+            getServiceIndex(message, ref serviceIndex);
 
             if (message[0] == '*')
             {

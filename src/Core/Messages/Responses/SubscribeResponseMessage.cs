@@ -28,7 +28,7 @@ namespace TORVIMEX.Core.Messages.Responses
 
                 int serviceIndex = -1;
                 // service
-                getServiceIndex(message, out serviceIndex);
+                getServiceIndex(message, ref serviceIndex);
 
                 return new SubscribeResponseMessage(serviceIndex);
             }
