@@ -1004,6 +1004,13 @@ namespace TORVIMEX.Core
                         }
 
                         break;
+                    case "ResetRequestMessage":
+                        if (!(retVal is Messages.Responses.ResetResponseMessage))
+                        {
+                            throw new Exception.TORVIMEXException(Exception.ErrorCodeEnum.WrongMessageType, "reply was: " + retVal.GetType().ToString());
+                        }
+
+                        break;
                     case "RootDescriptionRequestMessage":
                         if (!(retVal is Messages.Requests.RootDescriptionRequestMessage))
                         {
@@ -1299,11 +1306,17 @@ namespace TORVIMEX.Core
         }
 
         /// <summary>
-        /// placeholder for resetting a potentially aborted connection; currently has no effect
+        /// brings a connection (also one aborted by a timeout) back to connected and sends a reset to the device
         /// </summary>
         /// <param name="transportIdentifier"> the identifier of the connection to reset</param>
         internal void ResetConnection(int transportIdentifier)
         {
+            ConnectionStatus status = GetConnectionStatus(transportIdentifier);
+            if (status != null)
+            {
+                status.Status = ConnectionStatus.ConnectionStatusFlag.Connected;
+            }
+            SendAndReceive(transportIdentifier, new Messages.Requests.ResetRequestMessage());
         }
 
         //@}

@@ -126,9 +126,9 @@ namespace TORVIMEX.Device
             if (this.MyTask != null)
 			{
 				Abort = true; 
-				while(!this.MyTask.IsAlive)
+				if (Thread.CurrentThread != this.MyTask)
 				{
-					Thread.Sleep(100);
+					this.MyTask.Join();
 				}
 				this.MyTask = null;
 			}	
@@ -235,6 +235,16 @@ namespace TORVIMEX.Device
                                 CountEvents.Remove("0");
                         }
 
+                    }
+                    else if (MyRequest is GetSubscriptionRequestMessage)
+                    {
+                        int serviceIndex = ((GetSubscriptionRequestMessage)MyRequest).ServiceIndex;
+                        Dictionary<int, bool> variables = new Dictionary<int, bool>();
+                        foreach (Variable variable in MyServices[0][serviceIndex].variableList)
+                        {
+                            variables.Add(variable.VariableIndex, this.Subscriptions.Contains(serviceIndex));
+                        }
+                        AntwortMessage = new GetSubscriptionResponseMessage(serviceIndex, variables);
                     }
                     else if (MyRequest is ResetRequestMessage)
                     {

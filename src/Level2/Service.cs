@@ -230,6 +230,10 @@ namespace TORVIMEX.Level2
                     && Subscriptions[variable.VariableIndex].Contains(callback))
                 {
                     Subscriptions[variable.VariableIndex].Remove(callback);
+                    if (Subscriptions[variable.VariableIndex].Count == 0)
+                    {
+                        Subscriptions.Remove(variable.VariableIndex);
+                    }
                 }
 
                 if (Subscriptions.Count == 0)

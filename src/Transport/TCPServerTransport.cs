@@ -171,6 +171,12 @@ namespace TORVIMEX.Transport
 
             if (this.MyClient == null)
             {
+                if (MyListener != null)
+                {
+                    // the listener is still waiting for a client
+                    Thread.Sleep(100);
+                    return new byte[0];
+                }
                 throw new ConnectionException("Connection must first be opened");
             }
 

@@ -346,7 +346,7 @@ namespace TORVIMEX.schemas_galdevia_org.device
                 // this is the service type for this model, create it always.
 
                 IServiceObjectV4 sObject = null;
-                if (s.Id.EndsWith("BasicRemote"))
+                if (s.Id.EndsWith("BasicControl"))
                 {
                     sObject = new TORVIMEX.schemas_galdevia_org.service.BasicControlService(s);
 
@@ -358,9 +358,9 @@ namespace TORVIMEX.schemas_galdevia_org.device
                 }
             }
 
-            if (!MyServiceObjects.ContainsKey("BasicRemote"))
+            if (MyServiceObjects.Count == 0)
             {
-                throw new Exception("service id not found: device: 'urn:schemas-galdevia-org:device:MCU6Treadmill:1' service: 'BasicRemote'");
+                throw new Exception("service id not found: device: 'urn:schemas-galdevia-org:device:MCU6Treadmill:1' service: 'BasicControl'");
             }
 
         }
