@@ -47,7 +47,8 @@ namespace TORVIMEX.Tests
                 }
                 lock (seen)
                 {
-                    Assert.Equal(6.5, Assert.Single(seen));
+                    Assert.NotEmpty(seen);
+                    Assert.All(seen, speed => Assert.Equal(6.5, speed));
                 }
             }
             finally

@@ -146,7 +146,9 @@ namespace TORVIMEX.Tests
             WaitFor(() => { lock (seen) { return seen.Count > 0; } });
             lock (seen)
             {
-                Assert.Equal(3.5, Assert.Single(seen));
+                // a new subscriber may also be handed the current value once it is known
+                Assert.NotEmpty(seen);
+                Assert.All(seen, speed => Assert.Equal(3.5, speed));
             }
 
             control.TargetSpeedChanged -= handler;
@@ -155,7 +157,7 @@ namespace TORVIMEX.Tests
             Thread.Sleep(300);
             lock (seen)
             {
-                Assert.Single(seen);
+                Assert.DoesNotContain(4.5, seen);
             }
         }
 
