@@ -133,7 +133,7 @@ namespace TORVIMEX.Level1
 
 
             List<int> retList = new List<int>();
-            bool newCreated = false;
+            bool newCreated = true;
             foreach (ITransport xc in xdopcoms)
             {
                 //Create a new connection for this subdevice/transport

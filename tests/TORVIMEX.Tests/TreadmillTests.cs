@@ -191,6 +191,10 @@ namespace TORVIMEX.Tests
             IDevice device = Assert.Single(Level2.DeviceFinder.GetInstance.FindByType(new Uri(DeviceType), new[] { Transport() }, options));
             Assert.Equal(DeviceType, device.Type);
             device.Dispose();
+
+            // a search for another type lets the device go again
+            Assert.Empty(Level1.DeviceFinder.GetInstance.FindByType(new[] { Transport() }, "urn:schemas-galdevia-org:device:Bike:1", options));
+            Assert.True(Connect().DeviceLoaded);
         }
 
         [Fact]
