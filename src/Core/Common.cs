@@ -78,7 +78,7 @@ namespace TORVIMEX.Core
 
             int startIndex = GetIndex(source, "*T");
             int lastIndex = 0;
-            while (startIndex > 0)
+            while (startIndex >= 0)
             {
                 ret.Add(GetSubArray(source, lastIndex, startIndex - lastIndex));
                 lastIndex = startIndex + 2;

@@ -186,7 +186,7 @@ namespace TORVIMEX.Core
         {
             get
             {
-                return MyActualId++;
+                return System.Threading.Interlocked.Increment(ref MyActualId) - 1;
             }
         }
 
@@ -302,6 +302,10 @@ namespace TORVIMEX.Core
                 catch (System.Exception e)
                 {
                     GetInstance.FireLogMessage(LogEventArgs.eLevel.Short, "Receiver could not be started!");
+                }
+                lock (TransportParameters)
+                {
+                    TransportParameters.Remove(conID);
                 }
 
                 return -1;
@@ -562,7 +566,7 @@ namespace TORVIMEX.Core
 
 
         /// <summary>
-        /// Removes the callback for the given variables, sends an unsubscription request and stops the event thread of the connection once no subscriptions are left
+        /// Removes the callback for the given variables, sends an unsubscription request once no subscription of the service is left and stops the event thread of the connection once no subscriptions are left
         /// </summary>
         /// <param name="transportID">transport to send the unsubscription request to</param>
         /// <param name="serviceIndex">service index to be unsubscribed</param>
@@ -599,7 +603,10 @@ namespace TORVIMEX.Core
 
                 Messages.Requests.UnsubscribeRequestMessage unSubMessage = new Messages.Requests.UnsubscribeRequestMessage(serviceIndex, localSub);
 
-                SendAndReceive(transportID, unSubMessage);
+                if (!conToUpDate.Subscriptions.Exists(s => s.ServiceIndex == serviceIndex))
+                {
+                    SendAndReceive(transportID, unSubMessage);
+                }
 
 
 
@@ -658,7 +665,7 @@ namespace TORVIMEX.Core
                 List<int> localSub = new List<int>();//always subscribe everything and let the user subscribe variables in the non torvimex way using this interface. Filtering done on 
                 //client side application
 
-                if (conToUpDate.Subscriptions.Count < 1)
+                if (!conToUpDate.Subscriptions.Exists(s => s.ServiceIndex == serviceIndex))
                 {
                     SendAndReceive(transportID, new Messages.Requests.SubscribeRequestMessage(serviceIndex, localSub));
                 }
@@ -1012,7 +1019,7 @@ namespace TORVIMEX.Core
 
                         break;
                     case "RootDescriptionRequestMessage":
-                        if (!(retVal is Messages.Requests.RootDescriptionRequestMessage))
+                        if (!(retVal is Messages.Responses.RootDescriptionResponseMessage))
                         {
                             throw new Exception.TORVIMEXException(Exception.ErrorCodeEnum.WrongMessageType, "reply was: " + retVal.GetType().ToString());
                         }

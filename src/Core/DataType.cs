@@ -300,17 +300,17 @@ namespace TORVIMEX.Core
     /// </summary>
     internal static string ConvertToBinBase(string decimalBase)
     {
-      int ret = 0;
+      ulong ret = 0;
       char[] c = decimalBase.ToCharArray();
       if (c.Length == 0)
       {
         throw new InvalidArgumentException("binary argValue was to short to convert to decimal base.");
       }
-      int pot = 1;
+      ulong pot = 1;
       for (int i = c.Length - 1; i >= 0; i--)
       {
         char cChar = c[i];
-        ret = ret + (int.Parse((cChar).ToString()) * pot);
+        ret = ret + ((ulong)int.Parse((cChar).ToString()) * pot);
         pot *= 2;
       }
       return ret.ToString();

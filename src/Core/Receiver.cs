@@ -316,11 +316,12 @@ namespace TORVIMEX.Core
     public void Join(int milliseconds)
     {
       DateTime lastTime = DateTime.Now;
-      if (T_Receive != null)
+      Task task = T_Receive;
+      if (task != null)
       {
-        while (!T_Receive.IsCompleted)
+        while (!task.IsCompleted)
         {
-          Task.WaitAll(new Task[] { this.T_Receive }, 100);
+          Task.WaitAll(new Task[] { task }, 100);
           if (milliseconds != 0
               && (DateTime.Now.Subtract(lastTime).TotalMilliseconds > milliseconds))
           {
@@ -338,15 +339,16 @@ namespace TORVIMEX.Core
     /// </summary>
     public bool Start()
     {
-      if (T_Receive != null)
+      Task task = T_Receive;
+      if (task != null)
       {
         AbortThread = false;
         lock (this)
         {
-          T_Receive.Start();
+          task.Start();
           if (false == Monitor.Wait(this, 10000))
           {
-            Core.GetInstance.FireLogMessage(LogEventArgs.eLevel.Short, "Receiver cannot be started? state: " + T_Receive.Status + ", iscompleted: " +  T_Receive.IsCompleted + ", isfaulted: " + T_Receive.IsFaulted + ", iscanceled: " + T_Receive.IsCanceled);
+            Core.GetInstance.FireLogMessage(LogEventArgs.eLevel.Short, "Receiver cannot be started? state: " + task.Status + ", iscompleted: " +  task.IsCompleted + ", isfaulted: " + task.IsFaulted + ", iscanceled: " + task.IsCanceled);
             return false;
           }
         }

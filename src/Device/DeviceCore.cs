@@ -156,6 +156,8 @@ namespace TORVIMEX.Device
                         
                 while (!Abort)
                 {
+                  try
+                  {
                     lock (rec.SyncObjectMessageReceive)
                     {
                         //Warten bis Data
@@ -206,9 +208,9 @@ namespace TORVIMEX.Device
                         string key = ((SubscribeRequestMessage)MyRequest).ServiceIndex.ToString();
                         lock (CountEvents)
                         {
-                            if (CountEvents.ContainsKey("0"))
-                                CountEvents.Remove("0");
-                            CountEvents.Add("0", 0);
+                            if (CountEvents.ContainsKey(key))
+                                CountEvents.Remove(key);
+                            CountEvents.Add(key, 0);
                         }
 						
 					}
@@ -231,8 +233,8 @@ namespace TORVIMEX.Device
                         string key = ((UnsubscribeRequestMessage)MyRequest).ServiceIndex.ToString();
                         lock (CountEvents)
                         {
-                            if (CountEvents.ContainsKey("0"))
-                                CountEvents.Remove("0");
+                            if (CountEvents.ContainsKey(key))
+                                CountEvents.Remove(key);
                         }
 
                     }
@@ -298,6 +300,12 @@ namespace TORVIMEX.Device
 					}
 
 					Core.Core.GetInstance.SendTORVIMEXMessageFromDeviceToClient(ConId, AntwortMessage);
+                  }
+                  catch (Exception e)
+                  {
+                    // a request that fails is logged, and the device goes on with the next one
+                    Core.Core.GetInstance.FireLogMessage(LogEventArgs.eLevel.Short, "device request failed: " + e.Message);
+                  }
 				}
 			}
 			catch(Exception e)
@@ -308,7 +316,7 @@ namespace TORVIMEX.Device
 		}
 
 
-        static Dictionary<string, int> CountEvents = new Dictionary<string, int>();
+        Dictionary<string, int> CountEvents = new Dictionary<string, int>();
 		public void SendEventMessageToClient(int serviceIndex, int deviceindex, List<UpdatedVariable> updatedVariables, bool force, bool reseteventIndex)
 		{
             var key = serviceIndex.ToString();
@@ -317,9 +325,9 @@ namespace TORVIMEX.Device
             int countEvents;
             lock (CountEvents)
             {
-                if (!CountEvents.ContainsKey("0"))
-                    CountEvents.Add("0", 0);
-                countEvents = CountEvents["0"];
+                if (!CountEvents.ContainsKey(key))
+                    CountEvents.Add(key, 0);
+                countEvents = CountEvents[key];
             }
 
             if (reseteventIndex)
@@ -346,8 +354,8 @@ namespace TORVIMEX.Device
 
             lock (CountEvents)
             {
-                CountEvents.Remove("0");
-                CountEvents.Add("0", countEvents);
+                CountEvents.Remove(key);
+                CountEvents.Add(key, countEvents);
             }
 		}
 	}

@@ -219,7 +219,7 @@ namespace TORVIMEX.Level1
                             throw new TORVIMEXException("Type mismatch");
                         }
                         int otherVersion;
-                        if (int.TryParse(i.Substring(i.LastIndexOf(":") + 1), out otherVersion) == false)
+                        if (int.TryParse(i.Substring(i.LastIndexOf(":") + 1), out otherVersion) == false || otherVersion < myVersion)
                         {
                             throw new TORVIMEXException("Type mismatch");
                         }

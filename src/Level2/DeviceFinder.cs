@@ -65,7 +65,9 @@ namespace TORVIMEX.Level2
                             throw new TORVIMEX.Core.Exception.TORVIMEXException("Type mismatch: '" + typeUri + "'");
                         }
 
-                        if (!Int32.TryParse(dev_desc.DeviceType.Substring(dev_desc.DeviceType.LastIndexOf(":") + 1), out versionTmp))
+                        // a device of a lower version than the requested type does not match
+                        int deviceVersion;
+                        if (!Int32.TryParse(dev_desc.DeviceType.Substring(dev_desc.DeviceType.LastIndexOf(":") + 1), out deviceVersion) || deviceVersion < versionTmp)
                         {
                             throw new TORVIMEX.Core.Exception.TORVIMEXException("Type mismatch: '" + typeUri + "'");
                         }

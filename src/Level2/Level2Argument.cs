@@ -150,7 +150,7 @@ namespace TORVIMEX.Level2
                     }
 					case SimpleType.dt_i8:
 					{
-						retval = ((Int32)Value).ToString("");
+						retval = ((Int64)Value).ToString("");
                         break;
                     }
 					case SimpleType.dt_int:
@@ -326,12 +326,16 @@ namespace TORVIMEX.Level2
 					return "System.UInt16";
 				case SimpleType.dt_ui4:
 					return "System.UInt32";
+				case SimpleType.dt_ui8:
+					return "System.UInt64";
 				case SimpleType.dt_i1:
 					return "System.SByte";
 				case SimpleType.dt_i2:
 					return "System.Int16";
 				case SimpleType.dt_i4:
 					return "System.Int32";
+				case SimpleType.dt_i8:
+					return "System.Int64";
 				case SimpleType.dt_int:
 					return "System.Int64";
 				case SimpleType.dt_r4:

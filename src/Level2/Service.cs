@@ -225,6 +225,10 @@ namespace TORVIMEX.Level2
                         variable = i;
                     }
                 }
+                if (variable == null)
+                {
+                    throw new InvalidArgumentException("Variable not found");
+                }
 
                 if (Subscriptions.ContainsKey(variable.VariableIndex)
                     && Subscriptions[variable.VariableIndex].Contains(callback))
@@ -300,7 +304,7 @@ namespace TORVIMEX.Level2
             {
                 lock (Subscriptions)
                 {
-                    if (Subscriptions.Count == 1) //it's the first subcription
+                    if (!stateVariableExistsInSubscritions && Subscriptions.Count == 1) //it's the first subcription
                     {
                         Core.Core.GetInstance.SubscribeToEvents(
                             this.MyTransportIdentifier,
@@ -357,7 +361,7 @@ namespace TORVIMEX.Level2
                     throw new TORVIMEX.Core.Exception.TORVIMEXException("inarg not found: name: '" + arg.Name + "'");
                 }
                 arg.Value = argumentsIn[arg.Name];
-                Level1Argument a = new Level1Argument(arg.Index, arg.GetByteValue());
+                Level1Argument a = new Level1Argument(arg.Index, Core.DataType.ByteArrayFromValue(arg.DataType, argumentsIn[arg.Name]));
                 inArgs.Add(a);
             }
 
@@ -469,7 +473,7 @@ namespace TORVIMEX.Level2
                     {
                         if (i == e.VarIndex)
                         {
-                            subscribers = Subscriptions[i];
+                            subscribers = new List<IServiceCallback>(Subscriptions[i]);
                         }
                     }
                 }
@@ -505,7 +509,7 @@ namespace TORVIMEX.Level2
                     {
                         callbackToUser(this, variable.Name, Core.DataType.ValueFromByteArray(variable.DataType, e.VarValue.RawValue));
                     }
-                    catch (System.Reflection.TargetInvocationException)
+                    catch (Exception)
                     {
                         if (badCallbacks == null)
                         {

@@ -271,16 +271,20 @@ namespace TORVIMEX.Transport
                 if (IsOpen())
                     return true;
 
-                isOpen = true;
                 if (MyAdress == null)
                 {
-                    return false;
+                    MyListener = TcpListener.Create(MyPort);
                 }
-                MyListener = new TcpListener(MyAdress, MyPort);
+                else
+                {
+                    MyListener = new TcpListener(MyAdress, MyPort);
+                }
                 MyListener.Start();
 
+                abortAccept = false;
                 Thread acceptTread = new System.Threading.Thread(AcceptClient);
                 acceptTread.Start();
+                isOpen = true;
             }
             catch (System.InvalidCastException e)
             {
@@ -344,12 +348,13 @@ namespace TORVIMEX.Transport
         {
             try
             {
+                TcpListener listener = MyListener;
                 bool end = false;
                 while (!end)
                 {
-                    if (MyListener.Pending())
+                    if (listener.Pending())
                     {
-                        TcpClient client = MyListener.AcceptTcpClient();
+                        TcpClient client = listener.AcceptTcpClient();
                         MyStream = client.GetStream();
                         MyClient = client;
                         Console.WriteLine("accepted!");

@@ -175,7 +175,7 @@ namespace TORVIMEX.Transport
 
         public void Dispose()
         {
-
+            Close();
         }
 
         #endregion

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using TORVIMEX.Core;
+using TORVIMEX.Level2;
 using Xunit;
 
 namespace TORVIMEX.Tests
@@ -38,6 +40,22 @@ namespace TORVIMEX.Tests
             {
                 Thread.CurrentThread.CurrentCulture = culture;
             }
+        }
+
+        [Fact]
+        public void SixtyFourBitValuesKeepTheirWidth()
+        {
+            DataType i8 = new DataType(SimpleType.dt_i8);
+            Assert.Equal(4294967296L, DataType.ValueFromString(i8, "0b1" + new string('0', 32)));
+            Assert.Equal("5000000000", Level2Argument.ValueToString(5000000000L, i8, CultureInfo.InvariantCulture));
+            Assert.Equal("System.Int64", Level2Argument.GetRealSystemTypeFromString(SimpleType.dt_i8));
+            Assert.Equal("System.UInt64", Level2Argument.GetRealSystemTypeFromString(SimpleType.dt_ui8));
+        }
+
+        [Fact]
+        public void StructElementsSplitAtEachSeparator()
+        {
+            Assert.Equal(new[] { "", "a", "b" }, Common.GetStructElements(Encoding.UTF8.GetBytes("*Ta*Tb")).Select(e => Encoding.UTF8.GetString(e)));
         }
     }
 }

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using TORVIMEX.Core.Exception;
+using TORVIMEX.Core.Helper;
 using TORVIMEX.Core.Messages;
 using TORVIMEX.Core.Messages.Requests;
 using TORVIMEX.Core.Messages.Responses;
@@ -52,8 +54,10 @@ namespace TORVIMEX.Tests
             Assert.Equal(new[] { 16, 1 }, new[] { update.VariableIndex, update.ServiceIndex });
             Assert.Equal("no error", update.VariableWert.GetValueAsString);
 
-            Assert.Equal(1, RoundTrip<SubscribeRequestMessage>(new SubscribeRequestMessage(1, new List<int>()), true).ServiceIndex);
-            Assert.Equal(1, RoundTrip<UnsubscribeRequestMessage>(new UnsubscribeRequestMessage(1, new List<int>()), true).ServiceIndex);
+            SubscribeRequestMessage subscribe = RoundTrip<SubscribeRequestMessage>(new SubscribeRequestMessage(1, new List<int>() { 3, 14 }), true);
+            Assert.Equal(1, subscribe.ServiceIndex);
+            Assert.Equal("*S1s1*V3*V14*Z", Text(subscribe.GetBytes(true)));
+            Assert.Equal("*S0s1*V3*Z", Text(RoundTrip<UnsubscribeRequestMessage>(new UnsubscribeRequestMessage(1, new List<int>() { 3 }), true).GetBytes(true)));
             Assert.Equal(1, RoundTrip<GetSubscriptionRequestMessage>(new GetSubscriptionRequestMessage(1), true).ServiceIndex);
             RoundTrip<ResetRequestMessage>(new ResetRequestMessage(), true);
             RoundTrip<RootDescriptionRequestMessage>(new RootDescriptionRequestMessage(), true);
@@ -112,6 +116,46 @@ namespace TORVIMEX.Tests
         {
             Assert.IsType<InvalidMessageMessage>(MessageFactory.createResponseMessage(Bytes("*B1s0*Z"), -1));
             Assert.IsType<InvalidMessageMessage>(MessageFactory.createRequestMessage(Bytes("*B1s0*Z"), -1));
+        }
+
+        [Fact]
+        public void IndexThatIsNoDecimalNumberIsAProtocolError()
+        {
+            int serviceIndex = -1;
+            Assert.Throws<TORVIMEXException>(() => Message.getServiceIndex(Bytes("*E3s1B*Z"), ref serviceIndex));
+            Assert.Throws<TORVIMEXException>(() => Message.getMainIndex(Bytes("*A1F*Z")));
+            Assert.Throws<TORVIMEXException>(() => Message.getMainIndex(Bytes("*Q*Z")));
+        }
+
+        class Observer : IObserver
+        {
+            public List<string> Heard = new List<string>();
+
+            public void Update(string[] args, byte[] bytes)
+            {
+                Heard.Add(args[1]);
+            }
+        }
+
+        [Fact]
+        public void TrafficObserversOfAllTransportsHearEachTransport()
+        {
+            Observer ofAll = new Observer(), ofOne = new Observer();
+            Subject subject = new Subject();
+            subject.Attach(ofAll);
+            subject.Attach(ofOne, 901);
+            try
+            {
+                subject.Notify(new[] { "traffic", "901", "read" }, Bytes("*A1*Z"), 901);
+                subject.Notify(new[] { "traffic", "902", "read" }, Bytes("*A1*Z"), 902);
+                Assert.Equal(new[] { "901", "902" }, ofAll.Heard);
+                Assert.Equal(new[] { "901" }, ofOne.Heard);
+            }
+            finally
+            {
+                subject.Detach(ofAll);
+                subject.Detach(ofOne, 901);
+            }
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using TORVIMEX.Core;
+using TORVIMEX.Core.Description;
 using TORVIMEX.Core.Exception;
 using TORVIMEX.Core.Messages;
 using TORVIMEX.Level1;
@@ -162,6 +163,54 @@ namespace TORVIMEX.Tests
         }
 
         [Fact]
+        public void AFailingOrLeavingHandlerLeavesTheOthers()
+        {
+            MCU6Treadmill_1 treadmill = Connect();
+            ISBasicControlService control = Control(treadmill);
+
+            // level 2: a failing callback is dropped, and a second callback for the variable is not handed the old value again
+            IService service = treadmill.TORVIMEXDevice.Services[ServiceId];
+            List<string> seen = new List<string>();
+            service.AddEventCallback(delegate { throw new InvalidOperationException("callback fault"); }, "TargetSpeed");
+            service.AddEventCallback(delegate (IService s, string name, object value) { lock (seen) { seen.Add("first " + value); } }, "TargetSpeed");
+            control.SetSpeed(5.5, 1.0);
+            WaitFor(() => { lock (seen) { return seen.Contains("first 5.5"); } });
+            // the current value is handed on from the thread pool, so its queue is let run empty
+            WaitFor(() => ThreadPool.PendingWorkItemCount == 0);
+            service.AddEventCallback(delegate (IService s, string name, object value) { lock (seen) { seen.Add("second " + value); } }, "TargetSpeed");
+            WaitFor(() => ThreadPool.PendingWorkItemCount == 0);
+            Thread.Sleep(200);
+            control.SetSpeed(6.5, 1.0);
+            WaitFor(() => { lock (seen) { return seen.Contains("second 6.5"); } });
+            lock (seen)
+            {
+                Assert.Contains("first 6.5", seen);
+                Assert.DoesNotContain("second 5.5", seen);
+                seen.Clear();
+            }
+
+            // level 1: the same for a failing handler, and one handler leaving does not end the events of the others
+            int id = TransportId(treadmill);
+            EventHandler<VariableChangedEventArgs> failing = delegate { throw new InvalidOperationException("handler fault"); };
+            EventHandler<VariableChangedEventArgs> leaving = delegate (object s, VariableChangedEventArgs e) { lock (seen) { seen.Add("leaving " + e.VarValue.GetValueAsString); } };
+            EventHandler<VariableChangedEventArgs> staying = delegate (object s, VariableChangedEventArgs e) { lock (seen) { seen.Add("staying " + e.VarValue.GetValueAsString); } };
+            Core.Core.GetInstance.SubscribeToEvents(id, 0, new[] { 3 }, failing);
+            Core.Core.GetInstance.SubscribeToEvents(id, 0, new[] { 3 }, leaving);
+            Core.Core.GetInstance.SubscribeToEvents(id, 0, new[] { 3 }, staying);
+            control.SetSpeed(3.5, 1.0);
+            WaitFor(() => { lock (seen) { return seen.Contains("staying 3.50"); } });
+            Core.Core.GetInstance.UnSubscribeFromEvents(id, 0, new[] { 3 }, leaving);
+            control.SetSpeed(4.5, 1.0);
+            WaitFor(() => { lock (seen) { return seen.Contains("staying 4.50"); } });
+            lock (seen)
+            {
+                Assert.Contains("staying 4.50", seen);
+                Assert.Contains("leaving 3.50", seen);
+                Assert.DoesNotContain("leaving 4.50", seen);
+            }
+        }
+
+        [Fact]
         public void UpdatesVariablesThroughBothLevels()
         {
             MCU6Treadmill_1 treadmill = Connect();
@@ -186,14 +235,17 @@ namespace TORVIMEX.Tests
 
             int id = Assert.Single(Level1.DeviceFinder.GetInstance.FindByType(new[] { Transport() }, DeviceType, options));
             Assert.Equal("0", Core.Core.GetInstance.QueryVariable(id, 0, 2).GetValueAsString);
+            RootDescription root = (RootDescription)Core.Core.GetInstance.GetDescription(id, 0, Description.DescriptionTypes.RootDescription);
+            Assert.Equal(DeviceType, Assert.Single(root.DeviceList).DeviceType);
             Core.Core.GetInstance.DisposeTransportID(id);
 
             IDevice device = Assert.Single(Level2.DeviceFinder.GetInstance.FindByType(new Uri(DeviceType), new[] { Transport() }, options));
             Assert.Equal(DeviceType, device.Type);
             device.Dispose();
 
-            // a search for another type lets the device go again
+            // a search for another type, or for a higher version, lets the device go again
             Assert.Empty(Level1.DeviceFinder.GetInstance.FindByType(new[] { Transport() }, "urn:schemas-galdevia-org:device:Bike:1", options));
+            Assert.Empty(Level2.DeviceFinder.GetInstance.FindByType(new Uri("urn:schemas-galdevia-org:device:MCU6Treadmill:2"), new[] { Transport() }, options));
             Assert.True(Connect().DeviceLoaded);
         }
 
@@ -221,6 +273,11 @@ namespace TORVIMEX.Tests
             treadmill.TORVIMEXDevice.ResetConnection();
             Assert.Equal(ConnectionStatus.ConnectionStatusFlag.Connected, treadmill.ConnectionStatus.Status);
             Assert.Equal(0.0, Control(treadmill).ActualSpeed);
+
+            // the stand-in fails on an action it does not know and does not answer, but goes on serving
+            Assert.Throws<ConnectionException>(() => Core.Core.GetInstance.InvokeAction(id, 0, 99, new List<Level1Argument>()));
+            treadmill.TORVIMEXDevice.ResetConnection();
+            Assert.Equal(0.0, Control(treadmill).ActualSpeed);
         }
 
         [Fact]
@@ -239,11 +296,41 @@ namespace TORVIMEX.Tests
         [Fact]
         public void ServesASecondClientAfterTheFirst()
         {
+            // a client that only disposes its transport lets the device go as well
+            using (TCPTransport raw = (TCPTransport)Transport())
+            {
+                Assert.True(raw.Open());
+            }
             MCU6Treadmill_1 first = Connect();
             Control(first).SetSpeed(2.5, 1.0);
             first.Disconnect();
 
             Assert.Equal(2.5, Control(Connect()).ActualSpeed);
+        }
+
+        [Fact]
+        public void ServesAgainAfterARestartOnAllAddresses()
+        {
+            Device.Dispose();
+            Treadmill device = new Treadmill(new TCPServerTransport(null, int.Parse(Port)));
+            try
+            {
+                Assert.True(device.Start(new ProtocolOptions()));
+                Connect().Disconnect();
+                device.Stop(true);
+                Assert.True(device.Start(new ProtocolOptions()));
+                Assert.True(Connect().DeviceLoaded);
+            }
+            finally
+            {
+                device.Dispose();
+            }
+        }
+
+        [Fact]
+        public void AReceiverWithoutAConnectionDoesNotStart()
+        {
+            Assert.False(new Receiver(Transport(), 9999, true).Start());
         }
 
         [Fact]

@@ -93,7 +93,10 @@ namespace TORVIMEX.Core.Description
                 Level = -1;
                 Value = null;
                 Comment = null;
-                GetValues(line);
+                if (line != null)
+                {
+                    GetValues(line);
+                }
             }
         }
 

@@ -290,7 +290,8 @@ namespace TORVIMEX.Core.Description
             {
               throw new TORVIMEXException(ErrorCodeEnum.DescriptionParsingError, "serviceList item mustn't have a value");
             }
-            line = new DescriptionLine(description.ReadLine());
+            string serviceLine = description.ReadLine();
+            line = serviceLine == null ? null : new DescriptionLine(serviceLine);
             while (line != null)
             {
               string serviceIndex = "";

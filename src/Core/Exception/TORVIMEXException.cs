@@ -69,13 +69,13 @@ namespace TORVIMEX.Core.Exception
     public override bool Equals(object obj)
     {
       if (obj is TORVIMEXException)
-        return ((TORVIMEXException) obj).ErrorCode.Equals((object) this.ErrorCode);
+        return ((TORVIMEXException) obj).ErrorCode.Code == this.ErrorCode.Code && ((TORVIMEXException) obj).ErrorCode.Description == this.ErrorCode.Description;
       return base.Equals(obj);
     }
 
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      return this.ErrorCode.Code.GetHashCode();
     }
 
     public override void GetObjectData(SerializationInfo info, StreamingContext context)

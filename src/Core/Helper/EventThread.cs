@@ -144,7 +144,7 @@ namespace TORVIMEX.Core.Helper
                                 {
                                     sub.CallbackPointer(this, new Level1.VariableChangedEventArgs(myTransportIdentifier, sub.ServiceIndex, variable.NewValue.Index, variable.NewValue.Value));
                                 }
-                                catch (System.Reflection.TargetInvocationException)
+                                catch (System.Exception)
                                 {
                                     tmpsendErrorSubscriptions.Add(sub);
                                 }
@@ -169,9 +169,9 @@ namespace TORVIMEX.Core.Helper
             {
                 //ok
             }
-            catch(System.Exception)
+            catch(System.Exception ex)
             {
-                //ignoriere
+                Core.GetInstance.FireLogMessage(LogEventArgs.eLevel.Short, "event thread ended: " + ex.Message);
             }
         }
 

@@ -10,14 +10,13 @@ namespace TORVIMEX.Core.Helper
 	/// </summary>
 	public class Subject
 	{
-		private Object syncob;
+		private static readonly Object syncob = new Object();
 
 		/// <summary>
 		/// This class realize the behaviour of a message subject/server. It manage the Arraylists of all transports.
 		/// </summary>
 		public Subject()
 		{
-			syncob = new Object();
 		}
 
 		/// <summary>Attach an observer to the subject for a specified transport identifier.</summary>
@@ -145,7 +144,7 @@ namespace TORVIMEX.Core.Helper
                             ((ArrayList)ObserverArrayLists[transportIdentifier]).Remove(o);
                         }
                     }
-					return;
+					tmparray = null;
 				}
 				if(ObserverArrayLists.Contains("all"))
 				{

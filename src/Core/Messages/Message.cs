@@ -1,11 +1,13 @@
 /*
  * Base class for protocol messages, with static helpers that work on raw frames. The helpers add
  * and verify a two-digit hex checksum carried in a *Y0: field just before *Z, and read the type
- * letter, main index and service index that follow the first star not followed by X. The factory
+ * letter, main index and service index that follow the first star not followed by X, and the
+ * variable indices of a subscribe or unsubscribe request. The factory
  * and the message parsers call these while building typed messages. On null, empty or malformed
  * input the helpers throw TORVIMEXException rather than returning a default, except where noted below.
  */
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Globalization;
 using System.Text;
@@ -172,6 +174,24 @@ namespace TORVIMEX.Core.Messages
             return true;
         }
         /// <summary>
+        /// Reads the variable indices of a subscribe or unsubscribe request, which follow the
+        /// service index as *V elements: *S1s0*V3*V14*Z gives 3 and 14.
+        /// </summary>
+        internal static List<int> getVariableIndices(byte[] message)
+        {
+            List<int> variables = new List<int>();
+            string[] elements = Encoding.UTF8.GetString(message).Split('*');
+            for (int i = 2; i < elements.Length; i++)
+            {
+                int variableIndex;
+                if (elements[i].StartsWith("V") && int.TryParse(elements[i].Substring(1), out variableIndex))
+                {
+                    variables.Add(variableIndex);
+                }
+            }
+            return variables;
+        }
+        /// <summary>
         /// Walks a state machine. State 0 waits for a star not followed by X, state 1 requires one
         /// of U C D E A Q S, state 2 skips the main index until a lowercase s, and state 4 collects
         /// the service digits.
@@ -221,7 +241,8 @@ namespace TORVIMEX.Core.Messages
                         else
                         {
                             // The collected text is parsed as decimal: *E3s2*V... yields 2.
-                            serviceIndex = int.Parse(tmpIndex.ToString());
+                            if (!int.TryParse(tmpIndex.ToString(), out serviceIndex))
+                                throw new TORVIMEX.Core.Exception.TORVIMEXException(TORVIMEX.Core.Exception.ErrorCodeEnum.MessageStringError, System.Text.Encoding.UTF8.GetString(message));
                             return;
                         }
                         break;
@@ -295,8 +316,11 @@ namespace TORVIMEX.Core.Messages
                         }
                         else
                         {
-                            // Convert.ToInt32 reads the collected text as decimal.
-                            return Convert.ToInt32(tempNumber.ToString());
+                            // The collected text is read as decimal.
+                            int mainIndex;
+                            if (!int.TryParse(tempNumber.ToString(), out mainIndex))
+                                throw new TORVIMEX.Core.Exception.TORVIMEXException(TORVIMEX.Core.Exception.ErrorCodeEnum.MessageStringError, System.Text.Encoding.UTF8.GetString(message));
+                            return mainIndex;
                         }
                         break;
                     default:

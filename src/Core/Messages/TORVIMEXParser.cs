@@ -754,7 +754,7 @@ namespace TORVIMEX.Core.Messages
                             {
                                 if (lengthOfErrorCodeDigit != 3)
                                 {
-                                    errorMessage = "Expected three digit errorcode " + message;
+                                    errorMessage = "Expected three digit errorcode " + System.Text.Encoding.UTF8.GetString(message);
                                     return false;
                                 }
                                 key = (int)FAILURESTATES.ERROR;

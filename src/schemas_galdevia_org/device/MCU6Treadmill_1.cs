@@ -223,6 +223,8 @@ namespace TORVIMEX.schemas_galdevia_org.device
         /// <param name="protocolParameter">protocol configuration</param>
         public void Connect(ITransport transportObject, ProtocolOptions protocolParameter)
         {
+            // a device connected before is let go first
+            Disconnect();
             IDeviceFinder df = DeviceFinder.GetInstance;
 
             //create a transport object, that servers as source for the remote work

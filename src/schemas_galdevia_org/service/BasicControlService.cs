@@ -154,12 +154,15 @@ namespace TORVIMEX.schemas_galdevia_org.service {
 
 			}
 
-			if(MyVariableValues.ContainsKey(varName)) {
-				MyVariableValues.Remove(varName);
+			lock(LockSubscribedToServiceEvents) {
+				if(MyVariableValues.ContainsKey(varName)) {
+					MyVariableValues.Remove(varName);
+
+				}
+
+				MyVariableValues.Add(varName, value);
 
 			}
-
-			MyVariableValues.Add(varName, value);
 
 			if(varName.Equals("ControlStatus") && EventStorageControlStatus != null) {
 				EventStorageControlStatus((byte) value);
@@ -316,7 +319,7 @@ namespace TORVIMEX.schemas_galdevia_org.service {
 
 			string serviceTypeWithoutVersion = serviceType.Substring(0, lastColon);
 
-			return MyService.ServiceTypeIdentifier.StartsWith(serviceTypeWithoutVersion);
+			return MyService.ServiceTypeIdentifier.StartsWith(serviceTypeWithoutVersion + ":");
 
         }
         

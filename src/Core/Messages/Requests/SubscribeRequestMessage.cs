@@ -52,7 +52,7 @@ namespace TORVIMEX.Core.Messages.Requests
 
                 getServiceIndex(message, ref sindex);
 
-                return new SubscribeRequestMessage(sindex, new List<int>());
+                return new SubscribeRequestMessage(sindex, getVariableIndices(message));
             }
             catch (System.Exception ex)
             {
@@ -79,6 +79,7 @@ namespace TORVIMEX.Core.Messages.Requests
             foreach (int i in MyVariables)
             {
                 message.Add(0x2a);
+                message.Add((byte)'V');
                 message.AddRange(System.Text.Encoding.UTF8.GetBytes(i.ToString()));
             }
             message.Add(0x2a);

@@ -51,7 +51,7 @@ namespace TORVIMEX.Core.Messages.Requests
 
                 getServiceIndex(message, ref sindex);
 
-                return new UnsubscribeRequestMessage(sindex, new List<int>());
+                return new UnsubscribeRequestMessage(sindex, getVariableIndices(message));
             }
             catch (System.Exception ex)
             {
@@ -78,6 +78,7 @@ namespace TORVIMEX.Core.Messages.Requests
             foreach (int i in MyVariables)
             {
                 message.Add(0x2a);
+                message.Add((byte)'V');
                 message.AddRange(System.Text.Encoding.UTF8.GetBytes(i.ToString()));
             }
             message.Add(0x2a);

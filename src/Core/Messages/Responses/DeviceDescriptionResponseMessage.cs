@@ -14,7 +14,7 @@ namespace TORVIMEX.Core.Messages.Responses
         {
             if (message[0] == '*')
             {
-                return new DeviceDescriptionResponseMessage(Common.GetSubArray(message, 4, message.Length - 4 - 2));
+                return new DeviceDescriptionResponseMessage(Common.GetSubArray(message, 6, message.Length - 6 - 2));
             }
             else
             {

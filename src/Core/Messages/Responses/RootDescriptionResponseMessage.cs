@@ -43,6 +43,10 @@ namespace TORVIMEX.Core.Messages.Responses
         /// <returns>RootDescriptionResponseMessage</returns>
         internal static Message makeMessage(byte[] message)
         {
+            if (message[0] == '*')
+            {
+                return new RootDescriptionResponseMessage(Common.GetSubArray(message, 6, message.Length - 6 - 2));
+            }
             return new RootDescriptionResponseMessage(message);
         }
     }
