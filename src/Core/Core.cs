@@ -299,7 +299,7 @@ namespace TORVIMEX.Core
                 {
                     comobject.Close();
                 }
-                catch (System.Exception e)
+                catch (System.Exception)
                 {
                     GetInstance.FireLogMessage(LogEventArgs.eLevel.Short, "Receiver could not be started!");
                 }
@@ -383,7 +383,7 @@ namespace TORVIMEX.Core
                         connection.Receive.Join(1500);
                         //we wait a little to terminate
                     }
-                    catch (System.Exception e)
+                    catch (System.Exception)
                     {
 
                     }
@@ -560,7 +560,7 @@ namespace TORVIMEX.Core
 
             Messages.IMessage updateRequestMessage = new Messages.Requests.UpdateRequestMessage(varIndex, varValue, serviceIndex);
 
-            Messages.IMessage retMsg = SendAndReceive(transportIdentifier, updateRequestMessage);
+            SendAndReceive(transportIdentifier, updateRequestMessage);
         }
 
 
@@ -896,7 +896,7 @@ namespace TORVIMEX.Core
                     throw new Exception.ConnectionException(Exception.ConnectionException.ErrorCodes.ConnectionTimeoutOccured, "No response received!");
                 }
 
-                retVal = (Messages.IMessage)myConnect.Receive.CurrentMessageResponse;
+                retVal = myConnect.Receive.CurrentMessageResponse;
 
 
                 if (retVal.GetType().Name == "ErrorResponseMessage")
@@ -1057,7 +1057,7 @@ namespace TORVIMEX.Core
                     default:
                         throw new Exception.TORVIMEXException(Exception.ErrorCodeEnum.InternalError, "");
                 }
-                return (Messages.IMessage)retVal;
+                return retVal;
             }
             catch (System.Exception )
             {

@@ -451,7 +451,7 @@ namespace TORVIMEX.Core
           // Computes the padded base64 length: 4n/3 truncated, then rounded up to a multiple of 4.
           // For 5 bytes, 4 × 5 / 3 = 6.67 truncates to 6, and 6 + 2 = 8 characters, which is what
           // Convert writes.
-          long base64length = (long)(4.0 * ((double)binBase64Bytes.Length / 3.0));
+          long base64length = (long)(4.0 * (binBase64Bytes.Length / 3.0));
           if ((base64length % 4) != 0)
           {
             base64length = base64length + (4 - (base64length % 4));

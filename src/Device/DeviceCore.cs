@@ -308,7 +308,7 @@ namespace TORVIMEX.Device
                   }
 				}
 			}
-			catch(Exception e)
+			catch(Exception)
 			{
                     
 					
@@ -341,7 +341,7 @@ namespace TORVIMEX.Device
 				{
 					Core.Core.GetInstance.SendTORVIMEXMessageFromDeviceToClient(ConId, evMessage);
 				}
-				catch(Exception e)
+				catch(Exception)
 				{
 					
 				}

@@ -103,11 +103,11 @@ namespace TORVIMEX.Level2
 							}
 							if (b > 9)
 							{
-								sb[sb_] = (char)((b - 10) + (int)'a');
+								sb[sb_] = (char)((b - 10) + 'a');
 							}
 							else
 							{
-								sb[sb_] = (char)((int)'0' + b); 
+								sb[sb_] = (char)('0' + b); 
 							}
 						}
 						retval = new System.Text.StringBuilder().Append(sb).ToString();

@@ -111,8 +111,7 @@ namespace TORVIMEX.Transport
             if (comName == null)
                 return false;
 
-            Microsoft.Win32.RegistryKey USBKey = null;
-            USBKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"HARDWARE\DEVICEMAP\SERIALCOMM");
+            Microsoft.Win32.RegistryKey USBKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"HARDWARE\DEVICEMAP\SERIALCOMM");
 
             if (USBKey != null)
             {
@@ -220,7 +219,6 @@ namespace TORVIMEX.Transport
         public static List<ITransport> getIXDOPComs(SerialTransportParameter parameter)
         {
             List<ITransport> ret = new List<ITransport>();
-            List<string> names = new List<string>();
             foreach (String item in SerialPort.GetPortNames())
             {
                 if ((parameter.Port == null) || (item.Equals(parameter.Port)))

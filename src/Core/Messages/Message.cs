@@ -86,7 +86,7 @@ namespace TORVIMEX.Core.Messages
                 if ((lastWasSquaredBracket && startOfParam == -1) && (Enum.IsDefined(typeof(KnownUpperChars), (int)bmessage[i])))
                 {
                     startOfParam = i;
-                    sum += (int)'*';
+                    sum += '*';
 
 
                 }
@@ -99,7 +99,7 @@ namespace TORVIMEX.Core.Messages
                     // The star before Y was added while scanning, so it is removed again. For
                     // *A1*Y0:9C*Z the sum is 198 before this step and 156 after it, which matches
                     // 9C.
-                    sum -= (int)'*';
+                    sum -= '*';
                     sum %= 256;
                     if (received != sum)
                     {

@@ -821,7 +821,7 @@ namespace TORVIMEX.Core.Messages
                         }
                         break;
                     case (int)FAILURESTATES.STRINGSIGNALEND:
-                        if (char.IsUpper((char)actualChar))
+                        if (char.IsUpper(actualChar))
                             return parseMessageEnd(Common.GetSubArray(message, actuallPosition - 1), ref errorMessage);
                         else
                         {
