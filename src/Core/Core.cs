@@ -252,24 +252,24 @@ namespace TORVIMEX.Core
             // test if the transport object is already in the list
             lock (TransportParameters)
             {
-                foreach (int netx in TransportParameters.Keys)
+                foreach (int id in TransportParameters.Keys)
                 {
-                    if (TransportParameters[netx].Xdopcom.Equals(comobject))
+                    if (TransportParameters[id].Xdopcom.Equals(comobject))
                     {
-                        return netx;
+                        return id;
                     }
                 }
             }
 
 
 
-            bool openEd = true;
+            bool opened = true;
             if (!comobject.IsOpen())
             {
-                openEd = comobject.Open();
+                opened = comobject.Open();
             }
 
-            if (!openEd)
+            if (!opened)
             {
                 return -1;
             }
@@ -1246,7 +1246,7 @@ namespace TORVIMEX.Core
         /// </summary>
         /// <param name="transportIdentifier">connection identifier</param>
         /// <returns></returns>
-        internal bool IsCheckSumMandatroy(int transportIdentifier)
+        internal bool IsChecksumMandatory(int transportIdentifier)
         {
             if (!TransportParameters.ContainsKey(transportIdentifier))
             {

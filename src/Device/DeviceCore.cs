@@ -23,7 +23,7 @@ namespace TORVIMEX.Device
 		private Thread MyTask;
 		private ITransport MyTORVIMEXCom;
 		private ProtocolOptions MyProtocolParameter;
-        private bool MyStopWasIntneded;
+        private bool MyStopWasIntended;
 
 
         public DeviceCore(ITransport xdopcom)
@@ -86,7 +86,7 @@ namespace TORVIMEX.Device
 				}
 			}
 			this.MyProtocolParameter = protocolParameter;
-            this.MyStopWasIntneded = false;
+            this.MyStopWasIntended = false;
             if (this.MyTask != null)
 					return true;
 
@@ -107,7 +107,7 @@ namespace TORVIMEX.Device
 
         private void DeviceCore_ConnectionStatusFlagChanged(object sender, ConnectionStatusFlagChangedEventArgs e)
         {
-            if (e.NewStatus == ConnectionStatus.ConnectionStatusFlag.Aborted && !MyStopWasIntneded)
+            if (e.NewStatus == ConnectionStatus.ConnectionStatusFlag.Aborted && !MyStopWasIntended)
             {
                 Stop(false);
                 Start(MyProtocolParameter);
@@ -122,7 +122,7 @@ namespace TORVIMEX.Device
 
 		public virtual void Stop(bool stopintended)
         {
-            MyStopWasIntneded = stopintended;
+            MyStopWasIntended = stopintended;
             if (this.MyTask != null)
 			{
 				Abort = true; 

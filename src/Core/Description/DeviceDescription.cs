@@ -130,7 +130,7 @@ namespace TORVIMEX.Core.Description
         string modelNumber = "";
         string modelDescription = "";
         string serialNumber = "";
-        string edc = "";
+        string epc = "";
         List<Service> serviceList = new List<Service>();
         DescriptionLine line;
 
@@ -274,7 +274,7 @@ namespace TORVIMEX.Core.Description
             {
               throw new TORVIMEXException(ErrorCodeEnum.DescriptionParsingError, "expected 'EPC' but was '" + line.Comment + "'");
             }
-            edc = line.Value;
+            epc = line.Value;
             line = new DescriptionLine(description.ReadLine());
           }
         }
@@ -367,7 +367,7 @@ namespace TORVIMEX.Core.Description
 
           }
         }
-        return (new DeviceDescription(deviceIndex, deviceType, udn, friendlyName, manufacturer, manufacturerURL, modelName, modelURL, modelNumber, modelDescription, serialNumber, edc, serviceList, message));
+        return (new DeviceDescription(deviceIndex, deviceType, udn, friendlyName, manufacturer, manufacturerURL, modelName, modelURL, modelNumber, modelDescription, serialNumber, epc, serviceList, message));
       }
       catch (System.Exception x)
       {

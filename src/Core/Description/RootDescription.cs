@@ -32,7 +32,7 @@ namespace TORVIMEX.Core.Description
         /// <summary>
         /// Current list of devices received during protocol initiaslization
         /// </summary>
-        private List<Device> MydeviceList;
+        private List<Device> MyDeviceList;
 
         /// <summary>
         /// Put the original message here, if needed
@@ -81,7 +81,7 @@ namespace TORVIMEX.Core.Description
         /// </summary>
         public List<Device> DeviceList
         {
-            get { return MydeviceList; }
+            get { return MyDeviceList; }
         }
 
         public static Description FromString(string rmessage)
@@ -231,7 +231,7 @@ namespace TORVIMEX.Core.Description
             MyMajorVersion = majorVersion;
             MyMinorVersion = minorversion;
             MyMaxRequestLength = maxRequestLength;
-            MydeviceList = devices;
+            MyDeviceList = devices;
         }
 
         /// <summary>

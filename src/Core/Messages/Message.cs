@@ -166,7 +166,7 @@ namespace TORVIMEX.Core.Messages
             // Reached only when no checksum field was completed. The frame then fails if checksums
             // are required for this transport or for all transports, and a transportID of -1 skips
             // the per-transport test.
-            if ((transportID != -1 && Core.GetInstance.IsCheckSumMandatroy(transportID)) || Core.GetInstance.ChecksumIsMandatoryForceAll)
+            if ((transportID != -1 && Core.GetInstance.IsChecksumMandatory(transportID)) || Core.GetInstance.ChecksumIsMandatoryForceAll)
             {
                 errorCode = "no valid checksum found.";
                 return false;
