@@ -23,7 +23,7 @@ namespace TORVIMEX.Tests
         }
 
         [Fact]
-        public void RunsTheTreadmillJobsOverSerialLines()
+        public void DrivesTheTreadmillOverSerialLines()
         {
             Treadmill device = new Treadmill(new SerialTransport(new SerialTransportParameter(Line("TORVIMEX_PTY_A"), 115200)));
             Assert.True(device.Start(new ProtocolOptions()));
